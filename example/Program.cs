@@ -101,7 +101,9 @@ public static class Scenes
         GameObject boss = Make("Boss", "Boss", 40, 0, 10, null, typeof(Animator), typeof(BossController));
         boss.GetComponent<BossController>().heart = Pieces(Make("Heart", "Untagged", 0, 0, 0, null), false).ToPrefab();
         GameObject core = Lit("Core", "Untagged", 0, 6, boss, typeof(CoreDestroyer));
-        core.transform.GetChild(0).GetComponent<Light>().enabled = false;
+        Light light = core.transform.GetChild(0).GetComponent<Light>();
+        light.enabled = false;
+        light.color = new Color(1, 0, 0, 1);
         Pieces(core, true);
     }
 }

@@ -63,7 +63,7 @@ namespace UnityEngine
 
     public enum KeyCode { Escape }
 
-    /// <summary>Set by the host; a button's down and up are true in the one frame where it changed.</summary>
+    /// <summary>Set by the host, a key under its name; a button's down and up are true in the one frame where it changed.</summary>
     public static class Input
     {
         static readonly HashSet<string> held = new HashSet<string>(), down = new HashSet<string>(), up = new HashSet<string>();
@@ -83,7 +83,6 @@ namespace UnityEngine
             }
         }
 
-        public static void SetKey(KeyCode key, bool pressed) => SetButton(key.ToString(), pressed);
         public static void SetAxis(string axisName, float value) => axes[axisName] = value;
 
         internal static void EndFrame()
