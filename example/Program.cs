@@ -110,9 +110,11 @@ public static class Scenes
 
 public static class Program
 {
-    static int Scene => SceneManager.GetActiveScene().buildIndex;
-    static GameObject Player => GameObject.FindGameObjectWithTag("Player");
-    static Rigidbody Body => Player.GetComponent<Rigidbody>();
+    public static int Scene => SceneManager.GetActiveScene().buildIndex;
+    public static GameObject Get(string name) => Scenes.objects[name];
+    public static GameObject Player => GameObject.FindGameObjectWithTag("Player");
+    public static Rigidbody Body => Player.GetComponent<Rigidbody>();
+    public static int Hearts => Object.FindObjectsOfType<Transform>().Count(t => t.gameObject.name == "Heart");
 
     /// <summary>Steps frames, each after the contacts that last are reported again, as the physics engine would.</summary>
     public static void Step(int frames = 1)
@@ -168,8 +170,8 @@ public static class Program
         Input.SetAxis("Horizontal", Math.Sign(x - Player.transform.position.x));
         foreach (string trigger in triggers)
         {
-            Until(() => Player.transform.position.x >= Scenes.objects[trigger].transform.position.x);
-            Touch(Player, "OnTriggerEnter", Scenes.objects[trigger]);
+            Until(() => Player.transform.position.x >= Get(trigger).transform.position.x);
+            Touch(Player, "OnTriggerEnter", Get(trigger));
         }
         Until(() => Math.Abs(Player.transform.position.x - x) < 0.1f);
         Input.SetAxis("Horizontal", 0);
@@ -182,7 +184,7 @@ public static class Program
         {
             Press("Jump");
             Show(jump == 0 ? "jumped" : "jumped again in the air");
-            Touch(Player, "OnCollisionExit", Scenes.objects["Ground"]);
+            Touch(Player, "OnCollisionExit", Get("Ground"));
             Step(10);
             Body.velocity = new Vector3(Body.velocity.x, 0, 0);
         }
@@ -190,14 +192,15 @@ public static class Program
         Show("landed");
     }
 
-    /// <summary>Comes down, as gravity would, onto the named object at height y, which the host reports.</summary>
+    /// <summary>Leaves the ground and comes down, as gravity would, onto the named object at height y, which the host reports.</summary>
     static void Fall(string onto, float y)
     {
+        Touch(Player, "OnCollisionExit", Get("Ground"));
         Body.velocity = new Vector3(Body.velocity.x, -18, 0);
         Until(() => Player.transform.position.y <= y);
         Player.transform.position = new Vector3(Player.transform.position.x, y, 0);
         Body.velocity = new Vector3(Body.velocity.x, 0, 0);
-        Touch(Player, "OnCollisionEnter", Scenes.objects[onto]);
+        Touch(Player, "OnCollisionEnter", Get(onto));
     }
 
     static void Throw(int frames)
@@ -246,7 +249,7 @@ public static class Program
         }
         foreach (BossController boss in Object.FindObjectsOfType<BossController>())
         {
-            parts.Add($"boss yaw {boss.transform.rotation.eulerAngles.y:F0} attacking {boss.GetComponent<Animator>().GetBool("IsAttacking")} hearts {Object.FindObjectsOfType<Transform>().Count(t => t.gameObject.name == "Heart")}");
+            parts.Add($"boss yaw {boss.transform.rotation.eulerAngles.y:F0} attacking {boss.GetComponent<Animator>().GetBool("IsAttacking")} hearts {Hearts}");
         }
         Console.WriteLine(string.Join(" | ", parts));
     }
@@ -265,7 +268,7 @@ public static class Program
         Show("menu key");
 
         Step();
-        Touch(Player, "OnCollisionEnter", Scenes.objects["Ground"]);
+        Touch(Player, "OnCollisionEnter", Get("Ground"));
         RunTo(12, "Checkpoint");
         Show("ran through the checkpoint");
         JumpAndLand(1);
@@ -275,20 +278,19 @@ public static class Program
         Throw(10);
         GameObject stone = GameObject.FindGameObjectWithTag("Rock");
         Show("threw a stone");
-        Until(() => stone.transform.position.x >= Scenes.objects["Breakable"].transform.position.x);
-        Touch(stone, "OnTriggerEnter", Scenes.objects["Breakable"]);
-        Touch(stone, "OnCollisionEnter", Scenes.objects["Wall"]);
+        Until(() => stone.transform.position.x >= Get("Breakable").transform.position.x);
+        Touch(stone, "OnTriggerEnter", Get("Breakable"));
+        Touch(stone, "OnCollisionEnter", Get("Wall"));
         Show("the stone broke the breakable and itself on the wall");
         RunTo(49, "TsunamiEvent");
         Show("started the tsunami");
-        Touch(Player, "OnCollisionEnter", Scenes.objects["Wall"]);
-        Until(() => Scenes.objects["Tsunami"].transform.position.x >= Player.transform.position.x);
-        Touch(Player, "OnCollisionEnter", Scenes.objects["Tsunami"]);
+        Touch(Player, "OnCollisionEnter", Get("Wall"));
+        Until(() => Get("Tsunami").transform.position.x >= Player.transform.position.x);
+        Touch(Player, "OnCollisionEnter", Get("Tsunami"));
         Show("survived the tsunami with the back on the wall");
-        Touch(Player, "OnCollisionExit", Scenes.objects["Wall"]);
+        Touch(Player, "OnCollisionExit", Get("Wall"));
         RunTo(70);
         Show("ran past the moving platform");
-        Touch(Player, "OnCollisionExit", Scenes.objects["Ground"]);
         Fall("Water", -3);
         Show("fell into the water before x 390");
         Until(() => !Player.GetComponent<PlayerController>().drown);
@@ -296,14 +298,13 @@ public static class Program
         Fall("Ground", 0);
         RunTo(395, "PowerUp", "TsunamiEvent");
         Show("ran on past x 390");
-        Touch(Player, "OnCollisionExit", Scenes.objects["Ground"]);
         Fall("Water", -3);
         Step();
         Show("left through the water");
 
         Input.SetAxis("Horizontal", 1);
         Input.SetAxis("Vertical", -1);
-        GameObject stage2 = Scenes.objects["Stage2Event"];
+        GameObject stage2 = Get("Stage2Event");
         Until(() => Player.transform.position.x >= stage2.transform.position.x || Player.transform.position.y <= stage2.transform.position.y);
         Input.SetAxis("Vertical", 0);
         Show("swimming");
@@ -314,18 +315,18 @@ public static class Program
         Show("reached the Stage2 event");
 
         Step();
-        Touch(Player, "OnCollisionEnter", Scenes.objects["Ground"]);
+        Touch(Player, "OnCollisionEnter", Get("Ground"));
         RunTo(20);
         Show("ran toward the boss");
         RunTo(45);
         Show("passed the boss");
-        Until(() => Object.FindObjectsOfType<Transform>().Any(t => t.gameObject.name == "Heart"));
+        Until(() => Hearts == 1);
         Show("the boss attacks with a heart");
         RunTo(43);
         Step(30);
         Throw(20);
         stone = GameObject.FindGameObjectWithTag("Rock");
-        GameObject core = Scenes.objects["Core"];
+        GameObject core = Get("Core");
         Until(() => stone.transform.position.x <= core.transform.position.x);
         Touch(core, "OnCollisionEnter", stone);
         Touch(stone, "OnCollisionEnter", core);

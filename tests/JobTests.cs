@@ -3,7 +3,6 @@
 using System;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 using static Program;
 using Object = UnityEngine.Object;
@@ -14,15 +13,10 @@ public class JobTests
 {
     static JobTests() => Scenes.Register();
 
-    static int Scene => SceneManager.GetActiveScene().buildIndex;
-    static GameObject Get(string name) => Scenes.objects[name];
-    static GameObject Player => GameObject.FindGameObjectWithTag("Player");
     static PlayerController Controller => Player.GetComponent<PlayerController>();
-    static Rigidbody Body => Player.GetComponent<Rigidbody>();
     static bool Flag(GameObject obj, string name) => obj.GetComponent<Animator>().GetBool(name);
     static bool Green(string trigger) => Get(trigger).transform.GetChild(0).GetComponent<Light>().color == Color.green;
     static bool Dropped(string parent, int from) => Enumerable.Range(from, 3).All(i => !Get(parent).transform.GetChild(i).GetComponent<Rigidbody>().isKinematic);
-    static int Hearts => Object.FindObjectsOfType<Transform>().Count(t => t.gameObject.name == "Heart");
 
     /// <summary>Loads the scene with no input held and runs its first frame.</summary>
     static void Load(int index, int savedDoubleJump = 0)
@@ -34,7 +28,7 @@ public class JobTests
         Input.SetAxis("Horizontal", 0);
         Input.SetAxis("Vertical", 0);
         PlayerPrefs.SetInt("doublejump", savedDoubleJump);
-        SceneManager.LoadScene(index);
+        UnityEngine.SceneManagement.SceneManager.LoadScene(index);
         Step(2);
     }
 
