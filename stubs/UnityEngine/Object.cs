@@ -142,34 +142,32 @@ namespace UnityEngine
             }
         }
 
-        public static void Step(int frames = 1)
+        /// <summary>Runs one frame.</summary>
+        public static void Step()
         {
-            for (int frame = 0; frame < frames; frame++)
+            Time.frame++;
+            List<MonoBehaviour> behaviours = Object.FindObjectsOfType<MonoBehaviour>().ToList();
+            foreach (MonoBehaviour behaviour in behaviours.Where(b => b.enabled && !b.started))
             {
-                Time.frame++;
-                List<MonoBehaviour> behaviours = Object.FindObjectsOfType<MonoBehaviour>().ToList();
-                foreach (MonoBehaviour behaviour in behaviours.Where(b => b.enabled && !b.started))
-                {
-                    behaviour.started = true;
-                    behaviour.Call("Start");
-                }
-                Each(behaviours, "FixedUpdate");
-                foreach (Rigidbody body in Object.FindObjectsOfType<Rigidbody>().Where(b => !b.isKinematic))
-                {
-                    body.transform.position += Time.deltaTime * body.velocity;
-                }
-                Each(behaviours, "Update");
-                routines.RemoveAll(r => !GameObject.scene.Contains(r.owner.gameObject));
-                foreach (var r in routines.ToList().Where(r => r.wake <= Time.time))
-                {
-                    if (routines.Remove(r))
-                    {
-                        Resume(r.owner, r.routine);
-                    }
-                }
-                Input.EndFrame();
-                SceneManagement.SceneManager.EndFrame();
+                behaviour.started = true;
+                behaviour.Call("Start");
             }
+            Each(behaviours, "FixedUpdate");
+            foreach (Rigidbody body in Object.FindObjectsOfType<Rigidbody>().Where(b => !b.isKinematic))
+            {
+                body.transform.position += Time.deltaTime * body.velocity;
+            }
+            Each(behaviours, "Update");
+            routines.RemoveAll(r => !GameObject.scene.Contains(r.owner.gameObject));
+            foreach (var r in routines.ToList().Where(r => r.wake <= Time.time))
+            {
+                if (routines.Remove(r))
+                {
+                    Resume(r.owner, r.routine);
+                }
+            }
+            Input.EndFrame();
+            SceneManagement.SceneManager.EndFrame();
         }
 
         static void Each(List<MonoBehaviour> behaviours, string message)
