@@ -21,7 +21,9 @@ public class CheckpointController : MonoBehaviour
 		// below.
 		physicsObjectCheckpoint = new PhysicsObjectCheckpoint[gameObjectsToCheck.Length];
 		playerController = player.GetComponent<PlayerController>();
-		SetCheckpoint(player.transform.position, doubleJumpOptained);
+		// The player's Start may not have run yet, so a double jump carried over in the prefs is read
+		// here as PlayerController reads it.
+		SetCheckpoint(player.transform.position, playerController.doubleJumpOptained || PlayerPrefs.GetInt("doublejump", 0) == 1);
     }
 
     public void LoadCheckpoint()

@@ -135,6 +135,9 @@ public class JobTests
     [Fact]
     public void CheckpointTurnsGreenAndSavesThePointTheDoubleJumpAndTheListedObjects()
     {
+        Load(3, 1);
+        Camera.main.GetComponent<CheckpointController>().LoadCheckpoint();
+        Assert.True(Controller.doubleJumpOptained);
         Load(4);
         Rigidbody piece = Get("BreakablePiece0").GetComponent<Rigidbody>();
         Collider wave = Get("Tsunami").GetComponent<Collider>();
