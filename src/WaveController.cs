@@ -8,10 +8,10 @@ public class WaveController : MonoBehaviour
     MeshCollider meshCollider;
     GameObject player;
     /// <summary>
-    /// W is in degrees per second and is converted below. x scales each vertex's local x into
+    /// W is in degrees per second and is converted below. k scales each vertex's local x into
     /// phase.
     /// </summary>
-    float A = 0.5f, W = Mathf.PI * 100, x = 10;
+    float A = 0.5f, W = Mathf.PI * 100, k = 10;
     // Start is called before the first frame update
     void Start()
     {
@@ -29,11 +29,11 @@ public class WaveController : MonoBehaviour
             // fixed in world space as the player moves.
             transform.position = new Vector3(player.transform.position.x, transform.position.y, transform.position.z);
             Vector3[] newVerts = mesh.vertices;
-            for (int _i = 0; _i < newVerts.Length; _i++)
+            for (int i = 0; i < newVerts.Length; i++)
             {
                 // Heights are rebuilt from each vertex's x every time, so the amplitude never
                 // accumulates between updates.
-                newVerts[_i] = new Vector3(newVerts[_i].x, (A * Mathf.Sin(Mathf.Deg2Rad * W * Time.time + (newVerts[_i].x * x) + transform.position.x)), newVerts[_i].z);
+                newVerts[i] = new Vector3(newVerts[i].x, (A * Mathf.Sin(Mathf.Deg2Rad * W * Time.time + (newVerts[i].x * k) + transform.position.x)), newVerts[i].z);
             }
             // The MeshCollider keeps its original shape because it is never reassigned.
             mesh.vertices = newVerts;
