@@ -34,9 +34,7 @@ public class PlayerController : MonoBehaviour
 
         // A value of 1 is written only when this level is left through water at x >= 390, so the
         // double jump carries into the next scene.
-        int x = PlayerPrefs.GetInt("doublejump", 0);
-
-        if (x == 1)
+        if (PlayerPrefs.GetInt("doublejump", 0) == 1)
         {
             doubleJumpOptained = true;
         }
