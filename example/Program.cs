@@ -19,7 +19,7 @@ public static class Scenes
     {
         Dictionary<int, Action> builds = new Dictionary<int, Action>
         {
-            [0] = () => Make("Camera", "MainCamera", 0, 0, -10, null, typeof(Camera), typeof(jee)).GetComponent<Camera>().orthographicSize = 10,
+            [0] = () => Make("Camera", "MainCamera", 0, 0, -10, null, typeof(Camera), typeof(IntroController)).GetComponent<Camera>().orthographicSize = 10,
             [1] = () => Make("Camera", "MainCamera", 0, 0, -10, null, typeof(Camera), typeof(MenuController)),
             [4] = FirstLevel,
             [5] = Swimming,

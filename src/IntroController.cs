@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
-public class jee : MonoBehaviour
+public class IntroController : MonoBehaviour
 {
     // Start is called before the first frame update
     void Start()
