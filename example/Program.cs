@@ -1,4 +1,4 @@
-// The start: does the host's part that the engine and its editor would. It builds each scene in code,
+// The host's part, done as the engine and its editor would do it. It builds each scene in code,
 // hands the builders to the stand-in by build index, and plays the game through with scripted input,
 // reporting a contact only where the scripted move meets that object.
 using System;

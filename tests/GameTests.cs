@@ -1,4 +1,4 @@
-// One short test a job of the scripts in src/, each run as the example's host joins them: its scenes,
+// Tests of the scripts in src/, each run as the example's host joins them: its scenes,
 // input set, frames stepped and contacts reported. The engine's state is shared, so none run in parallel.
 using System;
 using System.Linq;
@@ -9,9 +9,9 @@ using Object = UnityEngine.Object;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-public class JobTests
+public class GameTests
 {
-    static JobTests() => Scenes.Register();
+    static GameTests() => Scenes.Register();
 
     static PlayerController Controller => Player.GetComponent<PlayerController>();
     static bool Flag(GameObject obj, string name) => obj.GetComponent<Animator>().GetBool(name);
